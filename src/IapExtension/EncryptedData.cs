@@ -14,12 +14,12 @@ namespace IapExtension
         public EncryptedData()
         {
             // default(T) of a reference type or an empty string encodes to null.
-            Value = default(T);
+            DataType = default(T);
         }
         
         public EncryptedData(T rawValue)
         {
-            Value = rawValue;
+            DataType = rawValue;
         }
 
         /// <summary>
@@ -29,10 +29,10 @@ namespace IapExtension
         public EncryptedData(string securedValue, bool licenseFix)
         {
             // Stores an already encoded string without re-encoding it.
-            SecuredValue = securedValue;
+            EncryptedString = securedValue;
         }
 
-        public T Value
+        public T DataType
         {
             get
             {
@@ -44,7 +44,7 @@ namespace IapExtension
             }
         }
 
-        public string SecuredValue
+        public string EncryptedString
         {
             get
             {

@@ -72,6 +72,7 @@ namespace IapExtension
                         Debug.LogWarning("The popup component is missing core component. PrefabPath = " + prefabPath);
                         return null;
                     }
+                    _popups.Add(popupName, popupGameObject);
                 }
 
                 if (popupGameObject.transform.parent == null)

@@ -378,6 +378,7 @@ namespace IapExtension
                 if (string.IsNullOrEmpty(encryptedString))
                 {
                     SetGem(StartingGem);
+                    encryptedString = PlayerPrefs.GetString(PLAYER_GEM_INFO, string.Empty);
                 }
 
                 EncryptedData<int> decryptedData = new EncryptedData<int>(encryptedString, false);
@@ -506,7 +507,7 @@ namespace IapExtension
 
         private void LoadGameConfig()
         {
-            TextAsset textAsset = Resources.Load<TextAsset>(Constants.GameConfigFile);
+            TextAsset textAsset = Resources.Load<TextAsset>(Constants.GameConfigPath);
             if (textAsset == null)
             {
                 Debug.LogWarning("Could not load IAP data.");
@@ -540,7 +541,7 @@ namespace IapExtension
 
         private void LoadIapData()
         {
-            TextAsset textAsset = Resources.Load<TextAsset>(Constants.IapDataFile);
+            TextAsset textAsset = Resources.Load<TextAsset>(Constants.IapDataPath);
             if (textAsset == null)
             {
                 Debug.LogWarning("Could not load IAP data.");

@@ -1,0 +1,8 @@
+namespace IapExtension
+{
+    public enum ProductType
+    {
+        Gem,
+        Theme,
+    }
+}
