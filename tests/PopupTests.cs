@@ -43,6 +43,7 @@ public class PopupTests : EngineTest
         CMGCAndroid.Instance.PayForTests = true;
         cells[3].OnButtonClick();
         Assert.Equal("剩余30天", cells[3].deadlineLabel.text);
+        Assert.Equal(cells.Length, Object.FindObjectsOfType<ShopChargeButton>().Length);
 
         shop.HideShopChargePopup();
         Host.Run(1, 0.5f);

@@ -86,7 +86,7 @@ namespace UnityEngine
             {
                 foreach (string file in Directory.GetFiles(folder, Path.GetFileName(path) + ".*"))
                 {
-                    return new TextAsset(File.ReadAllText(file)) { name = Path.GetFileName(path) };
+                    return new TextAsset(File.ReadAllText(file));
                 }
             }
             return null;
