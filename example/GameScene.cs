@@ -46,7 +46,7 @@ public static class GameScene
         MakeBorder("Left", Border.BorderType.Vertical, new Vector3(-4f, 0f, 0f));
         MakeBorder("Right", Border.BorderType.Vertical, new Vector3(4f, 0f, 0f));
 
-        GameObject coin = MakePrefab("Coin");
+        GameObject coin = MakeInactive("Coin");
         coin.tag = "consumable";
         coin.AddComponent<BoxCollider>();
         gameManager.spawner = Make("Spawner", null, new Vector3(0f, 4f, 0f)).AddComponent<ObjectSpawner>();
@@ -79,24 +79,24 @@ public static class GameScene
 
     private static void MakePopups()
     {
-        GameObject cell = MakePrefab("ShopChargeButton");
+        GameObject cell = MakeInactive("ShopChargeButton");
         cell.AddComponent<UIButton>();
         ShopChargeButton button = cell.AddComponent<ShopChargeButton>();
         button.nameLabel = Make("Name", cell.transform, Vector3.zero).AddComponent<UILabel>();
         button.priceLabel = Make("Price", cell.transform, new Vector3(200f, 0f, 0f)).AddComponent<UILabel>();
         button.deadlineLabel = Make("Deadline", cell.transform, new Vector3(0f, -30f, 0f)).AddComponent<UILabel>();
 
-        GameObject shop = MakePrefab("IAP-ShopChargePopup");
+        GameObject shop = MakeInactive("IAP-ShopChargePopup");
         UITableEx table = Make("Table", shop.transform, Vector3.zero).AddComponent<UITableEx>();
         table.cellPrefab = cell;
         shop.AddComponent<ShopChargePopup>().chargeButtonTable = table;
 
-        GameObject message = MakePrefab("IAP-MessagePopup");
+        GameObject message = MakeInactive("IAP-MessagePopup");
         MessagePopup messagePopup = message.AddComponent<MessagePopup>();
         messagePopup.contents = Make("Contents", message.transform, Vector3.zero).AddComponent<UILabel>();
         messagePopup.closeButton = Make("Close", message.transform, new Vector3(0f, -200f, 0f)).AddComponent<UIButton>();
 
-        GameObject exit = MakePrefab("IAP-ExitPopup");
+        GameObject exit = MakeInactive("IAP-ExitPopup");
         ExitPopup exitPopup = exit.AddComponent<ExitPopup>();
         exitPopup.LabelNo = Make("No", exit.transform, new Vector3(-100f, 0f, 0f)).AddComponent<UIButton>();
         exitPopup.LabelYes = Make("Yes", exit.transform, new Vector3(100f, 0f, 0f)).AddComponent<UIButton>();
@@ -118,7 +118,7 @@ public static class GameScene
 
     private static GameObject Make(string name, Transform parent, Vector3 localPosition)
     {
-        GameObject gameObject = parent == null ? MakePrefab(name) : new GameObject(name);
+        GameObject gameObject = parent == null ? MakeInactive(name) : new GameObject(name);
         if (parent == null)
         {
             roots.Add(gameObject);
@@ -131,7 +131,7 @@ public static class GameScene
         return gameObject;
     }
 
-    private static GameObject MakePrefab(string name)
+    private static GameObject MakeInactive(string name)
     {
         GameObject gameObject = new GameObject(name);
         gameObject.SetActive(false);

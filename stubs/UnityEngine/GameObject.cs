@@ -78,14 +78,22 @@ namespace UnityEngine
 
         public T AddComponent<T>() where T : Component
         {
-            foreach (RequireComponent required in typeof(T).GetCustomAttributes(typeof(RequireComponent), true))
+            return (T)AddComponent(typeof(T));
+        }
+
+        /// <summary>
+        /// A required component is added the same way first, so it is woken like any other.
+        /// </summary>
+        private Component AddComponent(Type type)
+        {
+            foreach (RequireComponent required in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
                 if (!required.type.IsAbstract && GetComponent(required.type) == null)
                 {
-                    Attach(required.type);
+                    AddComponent(required.type);
                 }
             }
-            T component = (T)Attach(typeof(T));
+            Component component = Attach(type);
             Behaviour behaviour = component as Behaviour;
             if (behaviour != null && activeInHierarchy)
             {
