@@ -44,6 +44,7 @@ public class GemChangeEffect : MonoBehaviour
     /// </summary>
     private void InternalPlayEffect()
     {
+        CancelInvoke("OnEffectFinished");
         NGUITools.SetActive(gameObject, true);
 
         transform.localPosition = Vector3.zero;

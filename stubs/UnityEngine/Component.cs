@@ -1,5 +1,5 @@
 // Stand-in for Unity's component classes: Component, Behaviour, MonoBehaviour (messages of any
-// visibility, Invoke on the stand-in clock), Transform (a parent keeps the world position and
+// visibility, Invoke and CancelInvoke on the stand-in clock), Transform (a parent keeps the world position and
 // rotation), Rigidbody, colliders, Camera, AudioSource, and the AudioClip and TextAsset assets.
 using System;
 using System.Collections.Generic;
@@ -108,13 +108,12 @@ namespace UnityEngine
     {
         public void Invoke(string methodName, float time)
         {
-            Host.invokes.Add(new KeyValuePair<float, Action>(Time.time + time, () =>
-            {
-                if (this != null)
-                {
-                    Receive(methodName, null);
-                }
-            }));
+            Host.invokes.Add((Time.time + time, this, methodName));
+        }
+
+        public void CancelInvoke(string methodName)
+        {
+            Host.invokes.RemoveAll(invoke => ReferenceEquals(invoke.behaviour, this) && invoke.methodName == methodName);
         }
     }
 

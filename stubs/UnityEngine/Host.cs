@@ -1,14 +1,13 @@
 // Stand-in for the Unity player loop, the host's part that the engine does for a real game: runs
 // frames on the stand-in clock (Start, Update, moving rigidbodies, due Invokes), feeds the input,
 // registers assets at Resources paths and clears scene, clock and prefs. Not part of Unity's API.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
     public static class Host
     {
-        internal static readonly List<KeyValuePair<float, Action>> invokes = new List<KeyValuePair<float, Action>>();
+        internal static readonly List<(float time, MonoBehaviour behaviour, string methodName)> invokes = new List<(float time, MonoBehaviour behaviour, string methodName)>();
         internal static readonly HashSet<KeyCode> keysUp = new HashSet<KeyCode>();
         internal static bool pointerHeld;
 
@@ -33,11 +32,11 @@ namespace UnityEngine
                         }
                     }
                 }
-                foreach (KeyValuePair<float, Action> invoke in invokes.ToArray())
+                foreach ((float time, MonoBehaviour behaviour, string methodName) invoke in invokes.ToArray())
                 {
-                    if (invoke.Key <= Time.time && invokes.Remove(invoke))
+                    if (invoke.time <= Time.time && invokes.Remove(invoke) && invoke.behaviour != null)
                     {
-                        invoke.Value();
+                        invoke.behaviour.Receive(invoke.methodName, null);
                     }
                 }
                 keysUp.Clear();
