@@ -75,6 +75,7 @@ public class PopupTests : EngineTest
         Assert.Equal("二", popup.contents.text);
         Assert.Equal(0.1f, popup.transform.localScale.x, 3);
         Assert.Single(Object.FindObjectsOfType<MessagePopup>());
+        Assert.Same(popup, PopupManager.Instance.GetPopup<MessagePopup>(true));
 
         shop.HideMessagePopup();
         Host.Run(1, 0.5f);

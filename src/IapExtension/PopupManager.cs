@@ -40,6 +40,7 @@ namespace IapExtension
                 if (popup == null)
                 {
                     Debug.LogWarning("The popup component is missing core component. PrefabPath = " + prefabPath);
+                    Object.Destroy(popupGameObject);
                     return null;
                 }
 
@@ -70,6 +71,7 @@ namespace IapExtension
                     if (popup == null)
                     {
                         Debug.LogWarning("The popup component is missing core component. PrefabPath = " + prefabPath);
+                        Object.Destroy(popupGameObject);
                         return null;
                     }
                     _popups.Add(popupName, popupGameObject);
