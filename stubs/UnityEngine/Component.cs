@@ -1,6 +1,7 @@
 // Stand-in for Unity's component classes: Component, Behaviour, MonoBehaviour (messages of any
-// visibility, Invoke and CancelInvoke on the stand-in clock), Transform (a parent keeps the world position and
-// rotation), Rigidbody, colliders, Camera, AudioSource, and the AudioClip and TextAsset assets.
+// visibility, Invoke and CancelInvoke on the stand-in clock), Transform (a parent keeps the world
+// position and rotation), Rigidbody, colliders, Camera, AudioSource, and the AudioClip and TextAsset
+// assets.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
