@@ -48,7 +48,7 @@ public class IapTests : EngineTest
         PlayerPrefs.DeleteKey(GemKey);
         Assert.Equal(shop.StartingGem, shop.GetGem());
         Assert.NotEqual(shop.StartingGem.ToString(), PlayerPrefs.GetString(GemKey));
-        Assert.Equal(shop.StartingGem, new EncryptedData<int>(PlayerPrefs.GetString(GemKey), false).DataType);
+        Assert.Equal(shop.StartingGem, new EncryptedData<int>(PlayerPrefs.GetString(GemKey), false).Value);
 
         List<string> changes = new List<string>();
         shop.OnGemChangedEvent += (current, change) => changes.Add(current + "/" + change);
@@ -97,7 +97,7 @@ public class IapTests : EngineTest
         PlayerPrefs.SetString(RewardKey, new EncryptedData<DateTime>(DateTime.Now.AddMinutes(-61)).EncryptedString);
         ShopChargeManager shop = ShopChargeManager.Instance;
         Assert.Equal(shop.StartingGem + 50, shop.GetGem());
-        AssertNear(DateTime.Now, new EncryptedData<DateTime>(PlayerPrefs.GetString(RewardKey), false).DataType);
+        AssertNear(DateTime.Now, new EncryptedData<DateTime>(PlayerPrefs.GetString(RewardKey), false).Value);
 
         Host.Run(1, 10f);
         Assert.Equal(shop.StartingGem + 50, shop.GetGem());
@@ -121,7 +121,7 @@ public class IapTests : EngineTest
         shop.BuyProduct(Products()[0]);
         Assert.Equal(gems + 20, shop.GetGem());
         Assert.Equal(1, Products()[0].BuyCount);
-        Assert.Equal(1, new EncryptedData<int>(PlayerPrefs.GetString("IAP_EXT_BUYCOUNT_1"), false).DataType);
+        Assert.Equal(1, new EncryptedData<int>(PlayerPrefs.GetString("IAP_EXT_BUYCOUNT_1"), false).Value);
 
         shop.SetThemeExpireDate("theme1", DateTime.Now.AddDays(5));
         shop.BuyProduct(Products()[3]);
@@ -168,15 +168,15 @@ public class IapTests : EngineTest
     public void EncryptedDataRoundTripsAndAnInvalidStringLeavesTheOldValue()
     {
         DateTime time = new DateTime(2026, 12, 13, 8, 30, 15);
-        Assert.Equal(42, new EncryptedData<int>(new EncryptedData<int>(42).EncryptedString, false).DataType);
-        Assert.Equal("主题", new EncryptedData<string>(new EncryptedData<string>("主题").EncryptedString, false).DataType);
-        Assert.Equal(time, new EncryptedData<DateTime>(new EncryptedData<DateTime>(time).EncryptedString, false).DataType);
+        Assert.Equal(42, new EncryptedData<int>(new EncryptedData<int>(42).EncryptedString, false).Value);
+        Assert.Equal("主题", new EncryptedData<string>(new EncryptedData<string>("主题").EncryptedString, false).Value);
+        Assert.Equal(time, new EncryptedData<DateTime>(new EncryptedData<DateTime>(time).EncryptedString, false).Value);
 
         EncryptedData<int> data = new EncryptedData<int>(7);
         string encrypted = data.EncryptedString;
         Assert.Throws<FormatException>(() => data.EncryptedString = "not base64!");
         Assert.Equal(encrypted, data.EncryptedString);
-        Assert.Equal(7, data.DataType);
+        Assert.Equal(7, data.Value);
     }
 
     [Fact]

@@ -14,12 +14,12 @@ namespace IapExtension
         public EncryptedData()
         {
             // default(T) of a reference type or an empty string encodes to null.
-            DataType = default(T);
+            Value = default(T);
         }
         
         public EncryptedData(T rawValue)
         {
-            DataType = rawValue;
+            Value = rawValue;
         }
 
         /// <summary>
@@ -32,7 +32,7 @@ namespace IapExtension
             EncryptedString = securedValue;
         }
 
-        public T DataType
+        public T Value
         {
             get
             {

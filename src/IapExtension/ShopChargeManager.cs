@@ -219,7 +219,7 @@ namespace IapExtension
             }
 
             EncryptedData<DateTime> last = new EncryptedData<DateTime>(str, false);
-            DateTime lastTime = last.DataType;
+            DateTime lastTime = last.Value;
             DateTime nowTime = DateTime.Now;
             TimeSpan timespan = nowTime - lastTime;
             if (timespan.TotalMinutes > 60)
@@ -240,7 +240,7 @@ namespace IapExtension
         {
             string str = PlayerPrefs.GetString(PLAYER_REWARD_TIMESTAMP, string.Empty);
             EncryptedData<DateTime> last = new EncryptedData<DateTime>(str, false);
-            DateTime lastTime = last.DataType;
+            DateTime lastTime = last.Value;
             DateTime nowTime = DateTime.Now;
             TimeSpan intervalToLast = TimeSpan.FromMinutes(REWARD_FREQUENCY_MINUTES) - (nowTime - lastTime);
             return intervalToLast;
@@ -382,7 +382,7 @@ namespace IapExtension
                 }
 
                 EncryptedData<int> decryptedData = new EncryptedData<int>(encryptedString, false);
-                return decryptedData.DataType;
+                return decryptedData.Value;
             }
         }
 
@@ -394,7 +394,7 @@ namespace IapExtension
             lock (_lockObj)
             {
                 EncryptedData<int> data = new EncryptedData<int>();
-                data.DataType = gem;
+                data.Value = gem;
                 PlayerPrefs.SetString(PLAYER_GEM_INFO, data.EncryptedString);
                 OnGemChanged(gem, 0);
             }
@@ -409,8 +409,8 @@ namespace IapExtension
             {
                 String encryptedString = PlayerPrefs.GetString(PLAYER_GEM_INFO);
                 EncryptedData<int> decryptedData = new EncryptedData<int>(encryptedString, false);
-                int gem = decryptedData.DataType + deltaGem;
-                decryptedData.DataType = gem;
+                int gem = decryptedData.Value + deltaGem;
+                decryptedData.Value = gem;
                 PlayerPrefs.SetString(PLAYER_GEM_INFO, decryptedData.EncryptedString);
                 OnGemChanged(gem, deltaGem);
                 return gem;
@@ -427,7 +427,7 @@ namespace IapExtension
                 string encryptedString = PlayerPrefs.GetString(PLAYER_THEME_INFO);
                 EncryptedData<string> decryptedData = new EncryptedData<string>(encryptedString, false);
                 decryptedData.EncryptedString = PlayerPrefs.GetString(PLAYER_THEME_INFO);
-                return decryptedData.DataType;
+                return decryptedData.Value;
             }
         }
 
@@ -439,7 +439,7 @@ namespace IapExtension
             lock (_lockObj)
             {
                 EncryptedData<string> encryptedData = new EncryptedData<string>();
-                encryptedData.DataType = themeName;
+                encryptedData.Value = themeName;
                 PlayerPrefs.SetString(PLAYER_THEME_INFO, encryptedData.EncryptedString);
                 OnThemeChanged(themeName);
             }
@@ -470,7 +470,7 @@ namespace IapExtension
                 string key = string.Format(PLAYER_THEME_EXPIREDATE_INFO, themeName);
                 string encryptedString = PlayerPrefs.GetString(key);
                 EncryptedData<string> decryptedData = new EncryptedData<string>(encryptedString, false);
-                string str = decryptedData.DataType;
+                string str = decryptedData.Value;
                 if (string.IsNullOrEmpty(str))
                 {
                     str = null;
@@ -698,7 +698,7 @@ namespace IapExtension
             string key = string.Format(PLAYER_BUYCOUNT_INFO, productIndex);
             string encryptedString = PlayerPrefs.GetString(key, null);
             int buyCount = (encryptedString == null) ? 0 :
-                new EncryptedData<int>(encryptedString, false).DataType;
+                new EncryptedData<int>(encryptedString, false).Value;
             return buyCount;
         }
 
@@ -707,7 +707,7 @@ namespace IapExtension
             string key = string.Format(PLAYER_BUYCOUNT_INFO, productIndex);
             string encryptedString = PlayerPrefs.GetString(key, null);
             int buyCount = (encryptedString == null) ? 0 :
-                new EncryptedData<int>(encryptedString, false).DataType;
+                new EncryptedData<int>(encryptedString, false).Value;
             buyCount++;
             EncryptedData<int> data = new EncryptedData<int>(buyCount);
             PlayerPrefs.SetString(key, data.EncryptedString);
