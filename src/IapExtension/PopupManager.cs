@@ -8,7 +8,7 @@ namespace IapExtension
         /// <summary>
         /// Guards lookups and inserts in _popups.
         /// </summary>
-        private readonly object _startGetNoPooledPopupLock = new object();
+        private readonly object _popupsLock = new object();
 
         private readonly Dictionary<string, GameObject> _popups = new Dictionary<string, GameObject>();
 
@@ -47,7 +47,7 @@ namespace IapExtension
                 return popup;
             }
 
-            lock (_startGetNoPooledPopupLock)
+            lock (_popupsLock)
             {
                 GameObject popupGameObject;
                 T popup;
