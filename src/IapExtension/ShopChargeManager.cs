@@ -222,7 +222,7 @@ namespace IapExtension
             DateTime lastTime = last.Value;
             DateTime nowTime = DateTime.Now;
             TimeSpan timespan = nowTime - lastTime;
-            if (timespan.TotalMinutes > 60)
+            if (timespan.TotalMinutes > REWARD_FREQUENCY_MINUTES)
             {
                 Debug.Log("ShopChargeManager: Time is due. Applying reward...");
                 AddGem(REWARD_GEM_AMOUNT);
